@@ -106,7 +106,7 @@ public class AudioManager : MonoBehaviour
             to.volume = Mathf.Lerp(0f, MusicLevel(), t / fade);
             yield return null;
         }
-        from.Stop();
+        if (from != active) from.Stop();
     }
 
     public void SetAmbience(float level)

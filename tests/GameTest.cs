@@ -64,14 +64,15 @@ public abstract class GameTest : IDisposable
         {
             Combat.enemy.health = win ? 1 : Combat.enemy.maxHealth;
             Combat.player.health = win ? Combat.player.maxHealth : 1;
-            Run(win ? "click CombatManager.OnQuickAttack" : "click CombatManager.OnDefend", "wait 3");
+            Turn(win ? "click CombatManager.OnQuickAttack" : "click CombatManager.OnDefend");
         }
-        Run("wait 4");
         Assert.True(Scene.shop.IsOpen, "the fight did not end");
     }
 
-    protected static string Line(string shown, string name)
+    /// <summary>A move, then the frames until the turn is over (or the shop shows).</summary>
+    protected void Turn(string command)
     {
-        return shown.Split('\n').FirstOrDefault(l => l.StartsWith(name + ": ") || l.StartsWith("[" + name + "]") || l.StartsWith("bar " + name + ":"));
+        Run(command);
+        for (int i = 0; i < 900 && Combat.Busy && !Scene.shop.IsOpen; i++) session.Frame();
     }
 }
