@@ -58,7 +58,7 @@ public class FightTests : GameTest
             Turn("key 5");
         }
         Assert.Contains("bar hypeBar: 100 / 100", Show());
-        Run("key space", "wait 0.3");
+        Turn("key space");
         Assert.Equal(1, PlayerProgress.specialMoves);
         Assert.Contains("bar hypeBar: 0 / 100", Show());
     }

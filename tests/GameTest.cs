@@ -13,6 +13,8 @@ public abstract class GameTest : IDisposable
 {
     readonly string prefsFile = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".json");
     protected PlayerSession session;
+    /// <summary>Called on every frame that Turn plays, to watch what happens within a turn.</summary>
+    protected Action everyFrame = () => { };
 
     protected GameTest()
     {
@@ -73,6 +75,10 @@ public abstract class GameTest : IDisposable
     protected void Turn(string command)
     {
         Run(command);
-        for (int i = 0; i < 900 && Combat.Busy && !Scene.shop.IsOpen; i++) session.Frame();
+        for (int i = 0; i < 900 && Combat.Busy && !Scene.shop.IsOpen; i++)
+        {
+            session.Frame();
+            everyFrame();
+        }
     }
 }
