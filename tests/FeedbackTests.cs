@@ -74,15 +74,19 @@ public class FeedbackTests : GameTest
         Assert.True(number && blood && sparks && shake && punch && hitStop && ghost && barShake && crowd,
             $"number {number} blood {blood} sparks {sparks} shake {shake} punch {punch} hitStop {hitStop} ghost {ghost} bar {barShake} crowd {crowd}");
 
-        bool slow = false, banner = false, celebrate = false;
+        bool slow = false, banner = false, celebrate = false, petals = false, coins = false, motes = false;
         everyFrame = () =>
         {
+            petals |= Particles.Any(i => i.gameObject.activeSelf && i.sprite == Scene.particles.petal);
+            coins |= Particles.Any(i => i.gameObject.activeSelf && i.sprite == Scene.particles.coin);
+            motes |= Particles.Any(i => i.gameObject.activeSelf && i.sprite == Scene.particles.dot && i.color.g > 0.9f);
             slow |= Time.timeScale == 0.25f;
             banner |= Scene.banner.title.text == "ZAFER!" && Scene.banner.group.alpha > 0.5f;
             celebrate |= Popups.Any(t => t.text == "ZAFER!");
         };
         EndFight(true);
-        Assert.True(slow && banner && celebrate, $"slow {slow} banner {banner} celebrate {celebrate}");
+        Assert.True(slow && banner && celebrate && petals && coins && motes,
+            $"slow {slow} banner {banner} celebrate {celebrate} petals {petals} coins {coins} motes {motes}");
         Assert.True(Mathf.Abs(Combat.enemy.visual.rig.localEulerAngles.z) > 80f);
     }
 

@@ -58,9 +58,40 @@ public class FightTests : GameTest
             Turn("key 5");
         }
         Assert.Contains("bar hypeBar: 100 / 100", Show());
+        bool flash = false;
+        everyFrame = () => flash |= Scene.juice.flash.color.a > 0f;
         Turn("key space");
+        Assert.True(flash);
         Assert.Equal(1, PlayerProgress.specialMoves);
         Assert.Contains("bar hypeBar: 0 / 100", Show());
+    }
+
+    [Fact]
+    public void Crit_DoublesTheRoll()
+    {
+        Start();
+        NewCareer();
+        var sword = WeaponDatabase.Get("sword");
+        float critChance = sword.critChance;
+        sword.critChance = 1f;
+        try
+        {
+            string hit = null;
+            everyFrame = () => { if (hit == null && Combat.logText.text.StartsWith("Maximus ") && Combat.logText.text.Contains("hasar verdi")) hit = Combat.logText.text; };
+            for (int i = 0; i < 10 && hit == null; i++)
+            {
+                Combat.player.health = Combat.player.maxHealth;
+                Combat.player.energy = Combat.player.maxEnergy;
+                Turn("click CombatManager.OnQuickAttack");
+            }
+            Assert.EndsWith(" KRİTİK VURUŞ!", hit);
+            Assert.InRange(int.Parse(hit.Split(' ')[1]), 10, 20);
+            Assert.Equal(1, PlayerProgress.criticalHits);
+        }
+        finally
+        {
+            sword.critChance = critChance;
+        }
     }
 
     [Fact]

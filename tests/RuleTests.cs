@@ -144,7 +144,8 @@ public class RuleTests : GameTest
         Turn("key 2");
         Assert.Equal(32, Combat.player.energy);
         Turn("key numpad4");
-        Assert.Contains("playerStatusText: SAVUNMADA", Show());
+        Assert.True(Combat.player.isDefending);
+        Assert.Contains("SAVUNMADA", Show());
         Run("key escape", "key 1", "wait 1");
         Assert.Equal(32, Combat.player.energy);
         Run("key escape", "wait 0.3");
