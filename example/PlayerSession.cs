@@ -161,7 +161,7 @@ public class PlayerSession
     /// Active, every CanvasGroup above it lets raycasts through, and no panel drawn above it that
     /// blocks raycasts holds its centre.
     /// </summary>
-    public bool Reachable(Transform t)
+    bool Reachable(Transform t)
     {
         if (!t.gameObject.activeInHierarchy || !Blocks(t)) return false;
         var corners = new Vector3[4];
