@@ -238,8 +238,8 @@ public class PlayerSession
             sb.Append("bar ").Append(t.name).Append(": ").Append(bar.label.text).Append(mark).Append('\n');
             return;
         }
-        if (text && text.enabled && text.color.a > 0.1f && Plain(text.text).Length > 0)
-            sb.Append(t.name).Append(": ").Append(Plain(text.text)).Append(mark).Append('\n');
+        string plain = text && text.enabled && text.color.a > 0.1f ? Plain(text.text) : "";
+        if (plain.Length > 0) sb.Append(t.name).Append(": ").Append(plain).Append(mark).Append('\n');
         for (int i = 0; i < t.childCount; i++) Walk(t.GetChild(i), dim, sb);
     }
 
@@ -248,7 +248,8 @@ public class PlayerSession
         for (int i = 0; i < t.childCount; i++)
         {
             var text = t.GetChild(i).GetComponent<Text>();
-            if (text && Plain(text.text).Length > 0) yield return Plain(text.text);
+            string plain = text ? Plain(text.text) : "";
+            if (plain.Length > 0) yield return plain;
         }
     }
 

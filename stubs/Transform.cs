@@ -14,13 +14,12 @@ namespace UnityEngine
 
         public Transform parent { get { return parentTransform; } }
 
-        public void SetParent(Transform newParent) { SetParent(newParent, true); }
-
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
             bool was = gameObject.activeInHierarchy;
-            Vector3 world = position, lossy = lossyScale;
-            float worldAngle = WorldAngle;
+            Vector3 world = Vector3.zero, lossy = Vector3.one;
+            float worldAngle = 0f;
+            if (worldPositionStays) { world = position; lossy = lossyScale; worldAngle = WorldAngle; }
             if (parentTransform != null) parentTransform.children.Remove(this);
             parentTransform = newParent;
             if (newParent != null) newParent.children.Add(this);
