@@ -32,6 +32,7 @@ public class AudioManager : MonoBehaviour
     float lastHover;
     float duck = 1f;     // fanfar çalarken müzik kısılır
     float cheerFadeAt = -1f;
+    Coroutine crossfade;
 
     void Awake()
     {
@@ -87,7 +88,9 @@ public class AudioManager : MonoBehaviour
     public void PlayMusic(AudioClip clip, float fade = 1.2f)
     {
         if (clip == null || (active.clip == clip && active.isPlaying)) return;
-        StartCoroutine(Crossfade(clip, fade));
+        // A crossfade still running is stopped first, so two never fight over the same sources.
+        if (crossfade != null) StopCoroutine(crossfade);
+        crossfade = StartCoroutine(Crossfade(clip, fade));
     }
 
     IEnumerator Crossfade(AudioClip clip, float fade)
@@ -106,7 +109,7 @@ public class AudioManager : MonoBehaviour
             to.volume = Mathf.Lerp(0f, MusicLevel(), t / fade);
             yield return null;
         }
-        if (from != active) from.Stop();
+        from.Stop();
     }
 
     public void SetAmbience(float level)

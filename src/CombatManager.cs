@@ -469,7 +469,7 @@ public class CombatManager : MonoBehaviour
         }
         if (fx)
         {
-            if (wasDef && !special) fx.Sparks(p, facing, 16);
+            if (wasDef && !w.pierce && !special) fx.Sparks(p, facing, 16);
             else
             {
                 fx.Blood(p, facing, crit || special ? 18 : 10);

@@ -7,6 +7,7 @@ public class CrowdBounce : MonoBehaviour
     public RectTransform layerB;
     private Vector2 baseA, baseB;
     private float excitement = 0.15f;
+    private float phase;
 
     void Awake()
     {
@@ -28,8 +29,10 @@ public class CrowdBounce : MonoBehaviour
         excitement = Mathf.MoveTowards(excitement, 0.15f, dt * 0.25f);
         float speed = Mathf.Lerp(4f, 14f, excitement);
         float amp = Mathf.Lerp(0.8f, 7f, excitement);
-        // Unscaled time keeps the crowd moving while the game is paused.
-        float t = Time.unscaledTime * speed;
+        // Unscaled time keeps the crowd moving while the game is paused. The phase moves on by
+        // this frame's speed, so a change of speed never makes it jump.
+        phase += dt * speed;
+        float t = phase;
         layerA.anchoredPosition = baseA + new Vector2(0, Mathf.Abs(Mathf.Sin(t)) * amp);
         // The 1.6 phase offset stops the two layers bouncing in unison.
         layerB.anchoredPosition = baseB + new Vector2(0, Mathf.Abs(Mathf.Sin(t + 1.6f)) * amp);

@@ -20,6 +20,9 @@ public class FeedbackTests : GameTest
         return Enumerable.Range(0, t.childCount).SelectMany(i => t.GetChild(i).GetComponents<T>().Concat(Below<T>(t.GetChild(i)))).ToArray();
     }
 
+    /// <summary>The crowd's bounce phase folded into 0 to π/2, whatever its height: layer B runs 1.6 ahead, so the layers rise by |sin| and about |cos| of it.</summary>
+    float CrowdPhase() { return Mathf.Atan2(Scene.crowd.layerA.anchoredPosition.y - 330f, Scene.crowd.layerB.anchoredPosition.y - 250f); }
+
     Button ButtonNamed(string name) { return Scene.buttons.First(b => b.name == name); }
 
     [Fact]
@@ -46,12 +49,17 @@ public class FeedbackTests : GameTest
         Assert.Equal("shopMusic", Music.clip.name);
         Run("click ShopManager.OnStartFight", "wait 3");
         Assert.Equal("battleMusic", Music.clip.name);
+        // The next fight, started while the shop music still fades in, keeps its own music.
+        EndFight(false);
+        Run("click ShopManager.OnStartFight", "wait 3");
+        Assert.Equal("battleMusic", Music.clip.name);
     }
 
     [Fact]
     public void Hit_PopupsParticlesShakeHitStopBars_EndSlowsAndCelebrates()
     {
         Start();
+        Run("wait 120");
         NewCareer();
         bool number = false, blood = false, sparks = false, shake = false, punch = false, hitStop = false, ghost = false, barShake = false, crowd = false;
         everyFrame = () =>
@@ -75,8 +83,11 @@ public class FeedbackTests : GameTest
             $"number {number} blood {blood} sparks {sparks} shake {shake} punch {punch} hitStop {hitStop} ghost {ghost} bar {barShake} crowd {crowd}");
 
         bool slow = false, banner = false, celebrate = false, petals = false, coins = false, motes = false;
+        float crowdPhase = CrowdPhase(), crowdJump = 0f;
         everyFrame = () =>
         {
+            crowdJump = Mathf.Max(crowdJump, Mathf.Abs(CrowdPhase() - crowdPhase));
+            crowdPhase = CrowdPhase();
             petals |= Particles.Any(i => i.gameObject.activeSelf && i.sprite == Scene.particles.petal);
             coins |= Particles.Any(i => i.gameObject.activeSelf && i.sprite == Scene.particles.coin);
             motes |= Particles.Any(i => i.gameObject.activeSelf && i.sprite == Scene.particles.dot && i.color.g > 0.9f);
@@ -88,6 +99,8 @@ public class FeedbackTests : GameTest
         Assert.True(slow && banner && celebrate && petals && coins && motes,
             $"slow {slow} banner {banner} celebrate {celebrate} petals {petals} coins {coins} motes {motes}");
         Assert.True(Mathf.Abs(Combat.enemy.visual.rig.localEulerAngles.z) > 80f);
+        // The cheering crowd bounces smoothly: its phase moves at most 14 × 1/60 a frame, and frames are two apart at most here.
+        Assert.True(crowdJump < 0.6f, "the crowd jittered by " + crowdJump);
     }
 
     [Fact]
