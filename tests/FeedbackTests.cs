@@ -86,8 +86,9 @@ public class FeedbackTests : GameTest
         float crowdPhase = CrowdPhase(), crowdJump = 0f;
         everyFrame = () =>
         {
-            crowdJump = Mathf.Max(crowdJump, Mathf.Abs(CrowdPhase() - crowdPhase));
-            crowdPhase = CrowdPhase();
+            float phase = CrowdPhase();
+            crowdJump = Mathf.Max(crowdJump, Mathf.Abs(phase - crowdPhase));
+            crowdPhase = phase;
             petals |= Particles.Any(i => i.gameObject.activeSelf && i.sprite == Scene.particles.petal);
             coins |= Particles.Any(i => i.gameObject.activeSelf && i.sprite == Scene.particles.coin);
             motes |= Particles.Any(i => i.gameObject.activeSelf && i.sprite == Scene.particles.dot && i.color.g > 0.9f);
