@@ -181,13 +181,3 @@ namespace UnityEngine
     }
 }
 
-// GameSettings.cs names these two namespaces and calls nothing in them; a namespace needs a type to exist.
-namespace UnityEngine.Audio
-{
-    internal static class Namespace { }
-}
-
-namespace UnityEngine.SceneManagement
-{
-    internal static class Namespace { }
-}
