@@ -142,8 +142,7 @@ public class CombatManager : MonoBehaviour
 
         fightLevel = PlayerProgress.EnemyLevel;
         fightIsBoss = PlayerProgress.IsBossLevel(fightLevel);
-        int lvl = fightLevel;
-        WeaponDef ew = PickEnemyWeapon(lvl, fightIsBoss);
+        WeaponDef ew = PickEnemyWeapon(fightLevel, fightIsBoss);
         string name = fightIsBoss
             ? EnemyNames[Random.Range(0, EnemyNames.Length)]
             : EnemyTitles[Random.Range(0, EnemyTitles.Length)] + " " + EnemyNames[Random.Range(0, EnemyNames.Length)];
@@ -153,10 +152,10 @@ public class CombatManager : MonoBehaviour
         // multiplier, 0.06 armour. Level 5 boss: 108 health, 70 energy, about 1.18 multiplier,
         // 0.20 armour.
         enemy.Setup(name,
-            Mathf.RoundToInt((40 + 10 * (lvl - 1)) * (1f + 0.35f * bossF)),
-            50 + 5 * (lvl - 1),
-            (0.8f + 0.08f * (lvl - 1)) * (1f + 0.05f * bossF),
-            Mathf.Min(0.35f, 0.03f * (lvl - 1) + MissChance * bossF), ew);
+            Mathf.RoundToInt((40 + 10 * (fightLevel - 1)) * (1f + 0.35f * bossF)),
+            50 + 5 * (fightLevel - 1),
+            (0.8f + 0.08f * (fightLevel - 1)) * (1f + 0.05f * bossF),
+            Mathf.Min(0.35f, 0.03f * (fightLevel - 1) + MissChance * bossF), ew);
 
         player.visual.ResetPose();
         player.visual.SetSize(1f);
@@ -766,7 +765,7 @@ public class CombatManager : MonoBehaviour
             actionLabels[1].text = "Güçlü Saldırı\n<size=13>" + EnergyCost(w, true) + " enerji  [2]</size>";
             actionLabels[2].text = "Şarj Ol\n<size=13>+" + ChargeAmount + " enerji  [3]</size>";
             actionLabels[3].text = "Savun\n<size=13>hasar %60 az  [4]</size>";
-            actionLabels[4].text = "Coştur\n<size=13>+" + 25 + " coşku  [5]</size>";
+            actionLabels[4].text = "Coştur\n<size=13>+25 coşku  [5]</size>";
 
             if (actionTips != null && actionTips.Length >= 5)
             {

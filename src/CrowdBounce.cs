@@ -32,9 +32,8 @@ public class CrowdBounce : MonoBehaviour
         // Unscaled time keeps the crowd moving while the game is paused. The phase moves on by
         // this frame's speed, so a change of speed never makes it jump.
         phase += dt * speed;
-        float t = phase;
-        layerA.anchoredPosition = baseA + new Vector2(0, Mathf.Abs(Mathf.Sin(t)) * amp);
+        layerA.anchoredPosition = baseA + new Vector2(0, Mathf.Abs(Mathf.Sin(phase)) * amp);
         // The 1.6 phase offset stops the two layers bouncing in unison.
-        layerB.anchoredPosition = baseB + new Vector2(0, Mathf.Abs(Mathf.Sin(t + 1.6f)) * amp);
+        layerB.anchoredPosition = baseB + new Vector2(0, Mathf.Abs(Mathf.Sin(phase + 1.6f)) * amp);
     }
 }

@@ -639,8 +639,8 @@ public class FighterVisual : MonoBehaviour
 
     // -------------------------------------------------------- konum/renk/yazı
 
-    public Vector3 ChestWorld() { return rig.TransformPoint((Vector3)ChestLocal); }
-    public Vector3 HeadWorld() { return rig.TransformPoint((Vector3)HeadLocal); }
+    public Vector3 ChestWorld() { return rig.TransformPoint(ChestLocal); }
+    public Vector3 HeadWorld() { return rig.TransformPoint(HeadLocal); }
 
     void SetFlash(Color c)
     {
