@@ -33,8 +33,8 @@ public class CharacterCreator : MonoBehaviour
         clothValue.text = LookPalette.ClothNames[look.cloth];
         helmValue.text = LookPalette.HelmNames[look.helm];
         metalValue.text = LookPalette.MetalNames[look.metal];
-        // Helm 2 or 3 shows a dash for the plume, but look.plume keeps its value.
-        plumeValue.text = look.helm == 2 || look.helm == 3 ? "—" : LookPalette.PlumeNames[look.plume];
+        // A horned helm or no helm shows a dash for the plume, but look.plume keeps its value.
+        plumeValue.text = (HelmStyle)look.helm == HelmStyle.Horned || (HelmStyle)look.helm == HelmStyle.None ? "—" : LookPalette.PlumeNames[look.plume];
         hairValue.text = LookPalette.HairNames[look.hair];
         beardValue.text = look.beard ? "Var" : "Yok";
         // The preview is refreshed on every change, not only on confirm.

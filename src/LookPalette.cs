@@ -11,17 +11,17 @@ public static class LookPalette
     public static GladiatorLook DefaultPlayer
     {
         // Every field is an index into the palette arrays below.
-        get { return new GladiatorLook { skin = 1, cloth = 0, metal = 0, helm = 0, plume = 1, hair = 0, beard = false }; }
+        get { return new GladiatorLook { skin = 1, cloth = 0, metal = 0, helm = (int)HelmStyle.Galea, plume = 1, hair = 0, beard = false }; }
     }
 
     public static GladiatorLook RandomEnemy(bool boss)
     {
-        // Bosses have a fixed cloth 5, metal 3, helm 1 and plume 1; only skin, hair and beard
+        // Bosses have a fixed cloth 5, metal 3, Murmillo helm and plume 1; only skin, hair and beard
         // vary.
         if (boss)
             return new GladiatorLook
             {
-                skin = Random.Range(0, NaturalSkins), cloth = 5, metal = 3, helm = 1, plume = 1,
+                skin = Random.Range(0, NaturalSkins), cloth = 5, metal = 3, helm = (int)HelmStyle.Murmillo, plume = 1,
                 hair = Random.Range(0, Hairs.Length), beard = Random.value < 0.5f
             };
         return new GladiatorLook
