@@ -209,7 +209,7 @@ public class GameFlow : MonoBehaviour
         Fade.Show(titleGroup, 0.22f);
     }
 
-    /// <summary>CharacterCreator'ın OnPlay'i buradan çağırır.</summary>
+    /// <summary>CharacterCreator'ın Confirm'i buradan çağırır.</summary>
     public void BeginCareer(string playerName, GladiatorLook look)
     {
         // The old save is deleted before the new name and look are assigned and everything is
