@@ -180,4 +180,3 @@ namespace UnityEngine
         public bool interactable = true;
     }
 }
-
